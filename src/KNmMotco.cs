@@ -14,8 +14,8 @@ namespace KNmMotcoBD
     public class KNmMotco : IKNmMotco, Midas.IAppServer, IDisposable
     {
         /// <summary>
-        /// Replaced on every Set_Appserver and every reconnect. The old channel is neither closed
-        /// nor aborted at that point, and only the current one is closed in Dispose.
+        /// Replaced on every Set_Appserver and every reconnect. The old channel is aborted at that
+        /// point, and only the current one is closed in Dispose.
         /// </summary>
         private IKNmMotcoWCF com;
         /// <summary>
@@ -63,15 +63,12 @@ namespace KNmMotcoBD
                 }
                 return oReturn;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may already have applied the delta, so it is not sent again on the
+                // new channel.
                 InicializaServer();
-                oReturn = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oReturn == null)
-                {
-                    oReturn = DBNull.Value;
-                }
-                return oReturn;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -295,17 +292,17 @@ namespace KNmMotcoBD
             }
             catch (CommunicationException ex)
             {
-                // Transport failures during sign-in are returned as 0 plus text rather than
-                // thrown. This keeps InicializaServer from recursing into another reconnect.
+                // Transport failures during sign-in are returned as 1 (failure) plus text rather
+                // than thrown. This keeps InicializaServer from recursing into another reconnect.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -496,13 +493,12 @@ namespace KNmMotcoBD
                 pDataOUT = _pDataOUT;
                 return pRetorno;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
+                // The server may already have run the statement, so it is not sent again on the
+                // new channel.
                 InicializaServer();
-                _pDataIN = (object[])pDataIN;
-                pRetorno = com.EjecutarSQL(_pDataIN, out _pDataOUT, out pStError);
-                pDataOUT = _pDataOUT;
-                return pRetorno;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -534,8 +530,9 @@ namespace KNmMotcoBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel is created with every call. The previous channel is left open and is
-            // not closed here.
+            // A new channel is created with every call, and the previous one is aborted.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKNmMotcoWCF>(valueA, valueB).Channel;
         }
 

@@ -130,10 +130,22 @@ namespace KNmMotcoBD.Tests
         [Fact]
         public void ExpiredSessionFailsWithTheInactivityMessageWhereNotRetried()
         {
-            var motco = Conectar(1);
+            // Under Mono an expired session comes back as a timeout, after which a statement or a
+            // delta, which the server may already have run, must not be sent again.
+            var motcos = new[] { Conectar(1), Conectar(1), Conectar(1) };
+            object ownerData = null, datos;
+            string error;
+            int errores;
             Thread.Sleep(2000);
-            var ex = Assert.Throws<COMException>(() => motco.AS_GetProviderNames());
-            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            foreach (var ex in new[]
+            {
+                Assert.Throws<COMException>(() => motcos[0].AS_GetProviderNames()),
+                Assert.Throws<COMException>(() => motcos[1].EjecutarSQL(new object[] { "DELETE FROM EMPLEADOS" }, out datos, out error)),
+                Assert.Throws<COMException>(() => motcos[2].AS_ApplyUpdates("Empleados", new byte[] { 7 }, 0, out errores, ref ownerData)),
+            })
+            {
+                Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            }
         }
 
         [Fact]
