@@ -10,7 +10,7 @@ namespace KNmMotcoBD
     [ComVisible(true), Guid("61C05364-E3B0-4953-8717-48232E9CC35D")]
     public interface IKNmMotco
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);

@@ -34,8 +34,8 @@ namespace KNmMotcoBD
         /// Endpoint arguments from the last Set_Appserver, kept so that InicializaServer can
         /// rebuild the channel.
         /// </summary>
-        private string g_valueA=null;
-        private string g_valueB =null;
+        private string g_host=null;
+        private string g_port =null;
 
         #region Funciones Midas
         public Object AS_ApplyUpdates(string ProviderName, Object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
@@ -516,7 +516,7 @@ namespace KNmMotcoBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -526,14 +526,14 @@ namespace KNmMotcoBD
         {
             
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // A new channel is created with every call, and the previous one is aborted.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<IKNmMotcoWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<IKNmMotcoWCF>(host, port).Channel;
         }
 
         #region IDisposable implementation          
