@@ -424,8 +424,7 @@ namespace KNmMotcoBD
             try
             {
                 object[] _pDataIN = (object[])pDataIN;
-                Int32 result= com.GenerarRMT(_pDataIN);
-                return result;
+                return com.GenerarRMT(_pDataIN);
             }
             catch (FaultException ex)
             {
@@ -545,7 +544,7 @@ namespace KNmMotcoBD
                 if (((IClientChannel)com).State == CommunicationState.Faulted)
                     ((IClientChannel)com).Abort();
                 else
-                    ((ICommunicationObject)(IClientChannel)com).Close();
+                    ((IClientChannel)com).Close();
             }
         }
         #endregion
